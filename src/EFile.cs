@@ -1,0 +1,11 @@
+namespace Encrypt_Files
+{
+    class EFile
+    {
+        public string Name { get; set; }
+        public string FileName { get; set; }
+        public EFile()
+        {
+        }
+    }
+}
