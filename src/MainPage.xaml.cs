@@ -1,5 +1,3 @@
-using MarcTron.Plugin;
-using MarcTron.Plugin.Controls;
 using Plugin.FilePicker;
 using Plugin.FilePicker.Abstractions;
 using Plugin.InAppBilling;

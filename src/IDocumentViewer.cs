@@ -1,0 +1,7 @@
+namespace Encrypt_Files
+{
+    public interface IDocumentViewer
+    {
+        void ShowDocumentFile(string filepath);
+    }
+}
