@@ -1,6 +1,7 @@
 using System;
 using Xamarin.Forms;
 
+[assembly: Dependency(typeof(Encrypt_Files.Droid.CrossServices))]
 namespace Encrypt_Files.Droid
 {
     public class CrossServices : ICrossServices

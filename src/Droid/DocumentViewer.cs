@@ -5,6 +5,7 @@ using Android.OS;
 using System;
 using Xamarin.Forms;
 
+[assembly: Dependency(typeof(Encrypt_Files.Droid.DocumentViewer))]
 namespace Encrypt_Files.Droid
 {
     public class DocumentViewer : IDocumentViewer

@@ -3,6 +3,7 @@ using System;
 using Android.Gms.Ads;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Encrypt_Files.Controls.AdControlView), typeof(Android.CustomRenders.CustomBannerRenderer))]
 namespace Android.CustomRenders
 {
     class CustomBannerRenderer : ViewRenderer
