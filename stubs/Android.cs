@@ -105,7 +105,8 @@ namespace Android.OS
 
     public static class Build
     {
-        public static string Serial => System.Environment.GetEnvironmentVariable("ANDROID_SERIAL") ?? System.Environment.MachineName;
+        // A device serial after the machine's name: the app takes it as the user id, of six characters or more.
+        public static string Serial => System.Environment.GetEnvironmentVariable("ANDROID_SERIAL") ?? "phone-" + System.Environment.MachineName;
 
         public static class VERSION
         {
