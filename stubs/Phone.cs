@@ -110,12 +110,12 @@ namespace Stubs
                     screen[button.StyleId] = button;
                     break;
                 case ListView list:
+                    int number = 0;
                     foreach (object item in list.ItemsSource ?? Array.Empty<object>())
                     {
                         var cell = (ViewCell)list.ItemTemplate.CreateContent();
                         cell.BindingContext = item;
-                        string number = (screen.Keys.Count(key => key.All(char.IsDigit)) + 1).ToString();
-                        screen[number] = cell.View;
+                        screen[(++number).ToString()] = cell.View;
                         Out.WriteLine($"{number}. <{((Button)cell.View).Text}>");
                     }
                     break;
