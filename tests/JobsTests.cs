@@ -32,7 +32,7 @@ public class JobsTests : IDisposable
 
     public void Dispose() => Directory.Delete(device, true);
 
-    string Folder(string path = "") => Path.Combine(device, "sdcard", "Encrypt_Your_Files", path);
+    string Folder(string path) => Path.Combine(device, "sdcard", "Encrypt_Your_Files", path);
 
     static SecureStorageImplementation Storage => CrossSecureStorage.Current;
 
