@@ -66,13 +66,11 @@ namespace Android.Content
     public class Intent
     {
         public const string ActionView = "android.intent.action.VIEW";
-        public Intent(string action) { Action = action; }
-        public string Action { get; }
+        public Intent(string action) { }
         public Net.Uri Data { get; private set; }
         public string Type { get; private set; }
-        public ActivityFlags Flags { get; private set; }
         public Intent SetDataAndType(Net.Uri data, string type) { Data = data; Type = type; return this; }
-        public Intent SetFlags(ActivityFlags flags) { Flags = flags; return this; }
+        public Intent SetFlags(ActivityFlags flags) => this;
         public static Intent CreateChooser(Intent target, string title) => target;
     }
 }
