@@ -176,10 +176,10 @@ namespace Encrypt_Files
                 if (!string.IsNullOrEmpty(fileData.FilePath))
                 {
                     EncryptFile(fileData.DataArray, fileData.FileName, fileData.FilePath);
-                    btnAddFile.IsEnabled = true;
                     fileData.Dispose();
 
                 }
+                btnAddFile.IsEnabled = true;
 
             }
             catch (Exception ex)
@@ -248,8 +248,8 @@ namespace Encrypt_Files
                     Directory.CreateDirectory(externalDir);
                 }
                 externalDir = Path.Combine(externalDir, FileName);
-                FileStream fsCrypt = new FileStream(externalDir, FileMode.OpenOrCreate);
-                CryptoStream cryptoStream = new CryptoStream(fsCrypt, RMCrypto.CreateEncryptor(initialKey, IVBytes), CryptoStreamMode.Write);
+                using FileStream fsCrypt = new FileStream(externalDir, FileMode.Create);
+                using CryptoStream cryptoStream = new CryptoStream(fsCrypt, RMCrypto.CreateEncryptor(initialKey, IVBytes), CryptoStreamMode.Write);
                 foreach (byte element in inputFile) {
                     cryptoStream.WriteByte(element);
                 }
@@ -335,11 +335,11 @@ namespace Encrypt_Files
                 }
                 externalDir = Path.Combine(externalDir, Path.GetFileName(inputFile));
 
-                FileStream fsCrypt = new FileStream(inputFile, FileMode.Open);
+                using FileStream fsCrypt = new FileStream(inputFile, FileMode.Open);
 
                 RijndaelManaged RMCrypto = new RijndaelManaged();
 
-                CryptoStream cryptoStream = new CryptoStream(fsCrypt, RMCrypto.CreateDecryptor(initialKey, IVBytes), CryptoStreamMode.Read);
+                using CryptoStream cryptoStream = new CryptoStream(fsCrypt, RMCrypto.CreateDecryptor(initialKey, IVBytes), CryptoStreamMode.Read);
 
                 int data;
                 List<byte> bytes = new List<byte>();
@@ -351,7 +351,7 @@ namespace Encrypt_Files
                 {
                     File.Delete(externalDir);
                 }
-                FileStream fsOut = new FileStream(externalDir, FileMode.CreateNew);
+                using FileStream fsOut = new FileStream(externalDir, FileMode.CreateNew);
                 foreach (byte element in bytes)
                 {
                     fsOut.WriteByte(element);
@@ -370,6 +370,7 @@ namespace Encrypt_Files
             }
             catch (Exception ex)
             {
+                showAlert("Error", "The file cant be opened!");
             }
             return await Task.FromResult("");
         }

@@ -111,6 +111,7 @@ namespace Encrypt_Files
 
                 if (txtUser.Text == null){
                     showAlert("Error!", "Input the user and password.");
+                    btnLogIn.IsEnabled = true;
                     return;
                 }
 

@@ -119,7 +119,10 @@ public class JobsTests : IDisposable
     [Fact]
     public void OpenHandsTheDecryptedFileToTheViewer()
     {
-        string output = Run(signUp.Concat(new[] { "tap btnAddFile", note, "tap 1" }));
+        // A file added again under the same name replaces the longer one before it.
+        string older = Path.Combine(Directory.CreateDirectory(Path.Combine(device, "older")).FullName, "note.txt");
+        File.WriteAllText(older, "an older and longer version of my note");
+        string output = Run(signUp.Concat(new[] { "tap btnAddFile", older, "tap btnAddFile", note, "tap 1" }));
         Assert.Contains($"[viewer] file://{Folder("Temp/note.txt")} (text/plain)\nmy secret note\n", output);
         Assert.Equal("my secret note", File.ReadAllText(Folder("Temp/note.txt")));
     }

@@ -34,8 +34,10 @@ namespace Encrypt_Files.Droid
                         break;
                     case ".jpg":
                     case ".jpeg":
-                    case ".png":
                         mimetype = "image/jpeg";
+                        break;
+                    case ".png":
+                        mimetype = "image/png";
                         break;
                     default:
                         mimetype = "*/*";
