@@ -116,8 +116,8 @@ namespace Encrypt_Files
 
             }
             else { 
-             Xamarin.Forms.NameScopeExtensions.FindByName<Label>(this, "txtTitle").Text = "Encrypted Files Manager";
-                Xamarin.Forms.NameScopeExtensions.FindByName<Label>(this, "txtNewLine").Text = "";
+             this.FindByName<Label>("txtTitle").Text = "Encrypted Files Manager";
+                this.FindByName<Label>("txtNewLine").Text = "";
 
             }
             if (!DependencyService.Get<ICrossServices>().askForPermissions()) {
@@ -301,12 +301,12 @@ namespace Encrypt_Files
                 if (!File.Exists(inputFile))
                 {
                     showAlert("Error", "The file cant be opened!");
-                    return await Task.FromResult(string.Empty);
+                    return string.Empty;
                 }
                 if (!CrossSecureStorage.Current.HasKey("password") || !CrossSecureStorage.Current.HasKey("key") || !CrossSecureStorage.Current.HasKey("ivkey"))
                 {
                     showAlert("Error", "The file was encrypted with different credential! Maybe the application was uninstalled before? You have to readd the files.");
-                    return await Task.FromResult(string.Empty);
+                    return string.Empty;
                 }
                 string password = CrossSecureStorage.Current.GetValue("password", null);
                 byte[] IVBytes = new byte[16];
@@ -327,7 +327,7 @@ namespace Encrypt_Files
                     initialKey = key;
                 }
 
-                string externalDir = await Task.FromResult(DependencyService.Get<ICrossServices>().getExternalDirectoryPath());
+                string externalDir = DependencyService.Get<ICrossServices>().getExternalDirectoryPath();
                 externalDir = Path.Combine(externalDir, "Encrypt_Your_Files/Temp/");
                 if (!Directory.Exists(externalDir))
                 {
@@ -363,16 +363,14 @@ namespace Encrypt_Files
                 cryptoStream.Dispose();
                 fsCrypt.Close();
                 fsCrypt.Dispose();
-                cryptoStream.Close();
-                cryptoStream.Dispose();
 
-                return await Task.FromResult(externalDir);
+                return externalDir;
             }
             catch (Exception ex)
             {
                 showAlert("Error", "The file cant be opened!");
             }
-            return await Task.FromResult("");
+            return "";
         }
         private async void ClickCommand(object sender, EventArgs args)
         {
