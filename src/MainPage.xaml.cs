@@ -199,7 +199,7 @@ namespace Encrypt_Files
             try
             {
                 string password = CrossSecureStorage.Current.GetValue("password", null);
-                string imute = string.Empty;
+                string vector = string.Empty;
                 RijndaelManaged RMCrypto = new RijndaelManaged();
                 if (!CrossSecureStorage.Current.HasKey("key"))
                 {
@@ -216,25 +216,25 @@ namespace Encrypt_Files
                     RMCrypto.GenerateIV();
                     var vectorConvert = System.Convert.ToBase64String(RMCrypto.IV);
                     CrossSecureStorage.Current.SetValue("ivkey", vectorConvert);
-                    imute = CrossSecureStorage.Current.GetValue("ivkey", null);
+                    vector = CrossSecureStorage.Current.GetValue("ivkey", null);
                 }
                 else {
-                    imute = CrossSecureStorage.Current.GetValue("ivkey", null);
+                    vector = CrossSecureStorage.Current.GetValue("ivkey", null);
                 }
                 
 
                 var key = Convert.FromBase64String(password);
-                var vector = Convert.FromBase64String(imute);
+                var vectorB = Convert.FromBase64String(vector);
                 byte[] IVBytes = new byte[16];
                 byte[] initialKey = new byte[16];
                 if (key.Length > 16)
                 {
                     Array.Copy(key, 0, initialKey, 0, 15);
-                    Array.Copy(vector, 0, IVBytes, 0, 15);
+                    Array.Copy(vectorB, 0, IVBytes, 0, 15);
 
                 }
                 else {
-                    IVBytes = vector;
+                    IVBytes = vectorB;
                     initialKey = key;
                 }
 
