@@ -99,7 +99,7 @@ namespace Android.OS
 {
     public class Bundle { }
 
-    public enum BuildVersionCodes { M = 23, Q = 29 }
+    public enum BuildVersionCodes { M = 23, N = 24, Q = 29 }
 
     public static class Build
     {

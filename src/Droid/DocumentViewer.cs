@@ -51,7 +51,7 @@ namespace Encrypt_Files.Droid
                 intent.SetFlags(ActivityFlags.NewTask | ActivityFlags.NewDocument);
                 try
                 {
-                    if ((int)Android.OS.Build.VERSION.SdkInt < 24)
+                    if (Android.OS.Build.VERSION.SdkInt < BuildVersionCodes.N)
                     {
                         Forms.Context.StartActivity(Intent.CreateChooser(intent, "Select App"));
                     }

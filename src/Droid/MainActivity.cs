@@ -40,7 +40,7 @@ namespace Encrypt_Files.Droid
 
             try
             {
-                if ((int)Android.OS.Build.VERSION.SdkInt < (int)Android.OS.BuildVersionCodes.M)
+                if (Android.OS.Build.VERSION.SdkInt < Android.OS.BuildVersionCodes.M)
                 {
                     return;
                 }
@@ -48,7 +48,7 @@ namespace Encrypt_Files.Droid
                 if (requestCode == 1)
                 {
                     Android.Content.PM.Permission permission = grantResults[0];
-                    if (permission == await Task.FromResult(Android.Content.PM.Permission.Granted))
+                    if (permission == Android.Content.PM.Permission.Granted)
                     {
                         MainPageobj.mainPageObj.fillEncriptedFiles();
 
